@@ -65,7 +65,7 @@ namespace Android.Content.Res
 {
     public class Resources
     {
-        public int GetIdentifier(string name, string defType, string defPackage) => 
+        public int GetIdentifier(string name, string defType, string defPackage) =>
             (int?)Context.Ids(char.ToUpper(defType[0]) + defType[1..]).FirstOrDefault(f => f.Name == name)?.GetValue(null) ?? 0;
     }
 }
