@@ -62,12 +62,12 @@ public class Tests
     public async Task LoginQrOpensScanSuOnce()
     {
         var qr = await new HttpClient().GetStringAsync("https://login.company.example/");
-        Assert.Matches($"SetUUID\\('{qr[35..]}'\\)\ntoast: Scan succeeded\n(.*\n)*toast: This QR code has expired\n", Run(Camera(qr) + "start ScanActivity\nstart ScanActivity\n"));
+        Assert.Matches($"SetUUID\\('{qr[35..]}'\\)\ntoast: Scan succeeded\n(.*\n)*(toast: This QR code has expired\n(.*\n)*){{2}}", Run(Camera(qr) + "start ScanActivity\nstart ScanActivity\n" + Camera(qr[..35]) + "start ScanActivity\n"));
     }
 
     [Fact]
     public void OtherQrIsInvalidUnlessAPageAsksForIt() =>
-        Assert.Matches("toast: This is not a valid QR code\n(.*\n)*js: cb\\('https://example.org/x'\\)\n", Run(Camera("https://example.org/x")
+        Assert.Matches("(toast: This is not a valid QR code\n(.*\n)*){2}js: cb\\('https://example.org/x'\\)\n", Run(Camera("https://login.company.example/x") + "start ScanActivity\n" + Camera("https://example.org/x")
             + "start ScanActivity\nstart OtherWebActivity url=file:///android_asset/HTML/bcSuccess.html\nstart ScanActivity type=1 yes=cb\n"));
 
     [Fact]

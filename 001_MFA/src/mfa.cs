@@ -84,12 +84,11 @@ namespace MFA
             try
             {
                 string _url = "https://graph.microsoft.com/v1.0/me"; ;
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, _url);
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authResult.AccessToken);
                 HttpResponseMessage response = await client.SendAsync(request);
-                // The status code is never checked. An error response body still parses as JSON,
-                // and its missing fields come back as null in the User.
+                response.EnsureSuccessStatusCode();
                 userObject = JObject.Parse(await response.Content.ReadAsStringAsync());
             }
             catch (Exception ee)

@@ -109,17 +109,23 @@ namespace SolroDex.Models
                     else
                     {
                         //確認是否為本公司QRcode
-                        if (msg.IndexOf("https://login.company.example/") == 0)
+                        if (msg.IndexOf("https://login.company.example/uuid=") == 0)
                         {
                             //轉為uuid
                             string uuid = msg.Substring("https://login.company.example/uuid=".Length);
 
-                            JObject json;
-                            HttpClient client = new HttpClient();
+                            JObject json = new JObject();
+                            using HttpClient client = new HttpClient();
 
-                            HttpResponseMessage response = client.GetAsync(GlobalConfig.ResourceUrl + "UpdateCache/ScanQRcode" + $"?uuid={uuid}").Result;
-                            HttpContent requestUrlContent = response.Content;
-                            json = JObject.Parse(requestUrlContent.ReadAsStringAsync().Result);
+                            try
+                            {
+                                HttpResponseMessage response = client.GetAsync(GlobalConfig.ResourceUrl + "UpdateCache/ScanQRcode" + $"?uuid={uuid}").Result;
+                                HttpContent requestUrlContent = response.Content;
+                                json = JObject.Parse(requestUrlContent.ReadAsStringAsync().Result);
+                            }
+                            catch (Exception)
+                            {
+                            }
                             if (json.GetValue("ResponseState") != null && json.GetValue("ResponseState").ToString() == "1")
                             {
                                 Intent intent = new Intent(this, typeof(ScanSuActivity));
