@@ -83,7 +83,7 @@ namespace MFA
             //Retreive the user profile
             try
             {
-                string _url = "https://graph.microsoft.com/v1.0/me"; ;
+                string _url = "https://graph.microsoft.com/v1.0/me";
                 using HttpClient client = new HttpClient();
                 HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, _url);
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authResult.AccessToken);

@@ -120,8 +120,7 @@ namespace SolroDex.Models
                             try
                             {
                                 HttpResponseMessage response = client.GetAsync(GlobalConfig.ResourceUrl + "UpdateCache/ScanQRcode" + $"?uuid={uuid}").Result;
-                                HttpContent requestUrlContent = response.Content;
-                                json = JObject.Parse(requestUrlContent.ReadAsStringAsync().Result);
+                                json = JObject.Parse(response.Content.ReadAsStringAsync().Result);
                             }
                             catch (Exception)
                             {
