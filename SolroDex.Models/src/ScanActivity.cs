@@ -24,7 +24,7 @@ namespace SolroDex.Models
 
         const int request_permission_camera = 164;
         MobileBarcodeScanner scanner;
-        string yes;
+        string callback;
         string type;
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -48,9 +48,9 @@ namespace SolroDex.Models
             scanFragment = new ZXingScannerFragment();
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.fragment_container, scanFragment).Commit();
 
-            yes = Intent.GetStringExtra("yes");
+            callback = Intent.GetStringExtra("yes");
             type = Intent.GetStringExtra("type");
-            Log.Info("myapp------------>", yes + "|" + type);
+            Log.Info("myapp------------>", callback + "|" + type);
 
             FindViewById<Button>(Resource.Id.btnCancel).Click += (s, e) =>
             {
@@ -102,7 +102,7 @@ namespace SolroDex.Models
                     if (type == "1")
                     {
                         RunOnUiThread(() => {
-                            OtherWebActivity.webview.EvaluateJavascript(yes + "(" + JsonConvert.ToString(msg, '\'', StringEscapeHandling.EscapeNonAscii) + ")", null);
+                            OtherWebActivity.webview.EvaluateJavascript(callback + "(" + JsonConvert.ToString(msg, '\'', StringEscapeHandling.EscapeNonAscii) + ")", null);
                         });
                         Finish();
                     }
